@@ -11,12 +11,18 @@ using Xunit;
 
 public static class Play
 {
-    /// <summary>A new game: the example's scene with no saved progress, after its first frame.</summary>
-    public static GM Fresh()
+    /// <summary>
+    /// A new game in English: the example's scene after its first frame, with nothing saved but
+    /// the given PlayerPrefs (an int or a string each).
+    /// </summary>
+    public static GM Fresh(params (string key, object value)[] saved)
     {
         EnginePlayer.Unload();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "crusher-tests", Guid.NewGuid().ToString("N"));
         Application.systemLanguage = SystemLanguage.English;
+        foreach (var (key, value) in saved)
+            if (value is int i) PlayerPrefs.SetInt(key, i);
+            else PlayerPrefs.SetString(key, value.ToString());
         return Start();
     }
 
@@ -37,23 +43,44 @@ public static class Play
 
     public static void Wait(float seconds) => EnginePlayer.Run(seconds);
 
+    /// <summary>Plays on in tenths of a second until the condition holds; false if it never does.</summary>
+    public static bool Until(Func<bool> condition, float seconds)
+    {
+        for (float t = 0; t < seconds; t += 0.1f)
+        {
+            if (condition()) return true;
+            Wait(0.1f);
+        }
+        return condition();
+    }
+
     public static string Click(string name, int n = 1) => Program.Click(name, n);
 
-    public static string Text(string name) => UnityEngine.Object.FindObjectsOfType<Text>().Single(t => t.name == name).text;
+    public static string Label(string name) => UnityEngine.Object.FindObjectsOfType<Text>().Single(t => t.name == name).text;
 
-    public static bool Shown(string name) => GameObject(name)?.activeInHierarchy == true;
+    public static bool Shown(string name) => Find(name)?.activeInHierarchy == true;
 
-    public static bool Usable(string name) => GameObject(name).GetComponent<Selectable>().interactable;
+    public static bool Usable(string name) => Find(name).GetComponent<Selectable>().interactable;
 
     /// <summary>The first object of that name in the scene, shown or not.</summary>
-    public static GameObject GameObject(string name) =>
+    public static GameObject Find(string name) =>
         UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => Below(t, name)).FirstOrDefault(g => g != null);
 
     static GameObject Below(Transform t, string name)
     {
         if (t.name == name) return t.gameObject;
-        for (int i = 0; i != t.childCount; i++) { var found = Below(t.GetChild(i), name); if (found) return found; }
+        for (int i = 0; i != t.childCount; i++)
+        {
+            var found = Below(t.GetChild(i), name);
+            if (found) return found;
+        }
         return null;
+    }
+
+    public static Toggle[] Skins()
+    {
+        Transform list = Find("SkinList").transform;
+        return Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).GetComponent<Toggle>()).ToArray();
     }
 
     public static int Blocks(string name) => UnityEngine.Object.FindObjectsOfType<Square>().Count(s => s.name == name);
