@@ -67,6 +67,7 @@ public static class Scene
         var toothUp = Btn("ToothUp", ui, gm.ToothUp, gm.FBLog_Click_Tooths);
         var toothSizeUp = Btn("ToothSizeUp", ui, gm.ToothSizeUp, gm.FBLog_Click_ToothSize);
         var marketingUp = Btn("MarketingUp", ui, gm.MarketingUp, gm.FBLog_Click_Marketing);
+        foreach (var upgrade in new[] { speedUp, gravityUp, powerUp, toothUp, toothSizeUp, marketingUp }) upgrade.interactable = false;
 
         var boosterButtons = new Button[2];
         var boosterImages = new GameObject[2];
