@@ -308,10 +308,9 @@ public class JobTests
     [Fact]
     public void SdksStartAndClicksAreReported()
     {
-        string log = Log(() => { Fresh(); Wait(0.1f); });
+        string log = Log(() => { Fresh(); Assert.True(Until(() => GM.Instance.firebaseInitialized, 1)); });
         foreach (string line in new[] { "[FB] Init", "[FB] ActivateApp", "[Umeng] Start", "[Umeng] StartLevel Open_Game", "[Bugly] InitWithAppId", "[Firebase] LogEvent Open_Game" })
             Assert.Contains(line, log);
-        Assert.True(Until(() => GM.Instance.firebaseInitialized, 1));
         log = Log(() => Click("Tap"));
         Assert.Contains("[Umeng] Event Click_DoubleSpeed", log);
         Assert.Contains("[Firebase] LogEvent Click_DoubleSpeed", log);
