@@ -65,9 +65,7 @@ public class JobTests
         Assert.True(Until(() => Usable("LevelUp"), 32));
         Click("LevelUp");
         Assert.True(Shown("LevelUpPanel"));
-        ulong money = gm.CurrentMoney, reward = ulong.Parse(Label("LevelUpMoney").Substring(2));
-        Click("LevelUpCollect");
-        Assert.InRange(gm.CurrentMoney, money + reward, money + reward + 20);
+        Collect(gm, "LevelUpMoney", "LevelUpCollect");
         Assert.Equal("Level 2", Label("Level"));
         Assert.False(Shown("LevelUpPanel"));
         Assert.True(Skins()[1].interactable);
@@ -130,9 +128,7 @@ public class JobTests
         Click("Bonus");
         Assert.True(Shown("BonusPanel"));
         Assert.False(Shown("Bonus"));
-        ulong money = gm.CurrentMoney, bonus = ulong.Parse(Label("BonusMoney").Substring(2));
-        Click("BonusCollect");
-        Assert.InRange(gm.CurrentMoney, money + bonus, money + bonus + 20);
+        Collect(gm, "BonusMoney", "BonusCollect");
         Assert.False(Shown("BonusPanel"));
         Assert.True(Until(() => Shown("Bonus"), 121));
         Wait(10.1f);
@@ -146,9 +142,7 @@ public class JobTests
         Assert.True(Until(() => Blocks("RareSquare") == 1, 181));
         Assert.Contains("Click_Special", Log(() => Click("RareSquare")));
         Assert.Equal(0, Blocks("RareSquare"));
-        ulong money = gm.CurrentMoney, reward = ulong.Parse(Label("RareMoney").Substring(2));
-        Click("RareCollect");
-        Assert.InRange(gm.CurrentMoney, money + reward, money + reward + 20);
+        Collect(gm, "RareMoney", "RareCollect");
         Assert.True(Until(() => Blocks("RareSquare") == 1, 181));
         Assert.True(Until(() => Object.FindObjectsOfType<Spark>().Any(s => s.level == 3), 20));
         Assert.Equal(0, Blocks("RareSquare"));
@@ -164,10 +158,7 @@ public class JobTests
         Assert.Equal(gm.CurrentMoney.ToString(), PlayerPrefs.GetString("Money"));
         EnginePlayer.Focus(true);
         Assert.True(Shown("AwayPanel"));
-        ulong money = gm.CurrentMoney, away = ulong.Parse(Label("AwayMoney").Substring(2));
-        Assert.Equal(100UL / 2, away);
-        Click("AwayCollect");
-        Assert.InRange(gm.CurrentMoney, money + away, money + away + 20);
+        Assert.Equal(100UL / 2, Collect(gm, "AwayMoney", "AwayCollect"));
         Assert.False(Shown("AwayPanel"));
     }
 

@@ -83,6 +83,18 @@ public static class Play
         return Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).GetComponent<Toggle>()).ToArray();
     }
 
+    /// <summary>
+    /// Clicks a collect button and checks that the amount its label shows ("$ N") is paid, give
+    /// or take what falling blocks pay meanwhile; returns that amount.
+    /// </summary>
+    public static ulong Collect(GM gm, string amountLabel, string button)
+    {
+        ulong money = gm.CurrentMoney, amount = ulong.Parse(Label(amountLabel).Substring(2));
+        Click(button);
+        Assert.InRange(gm.CurrentMoney, money + amount, money + amount + 20);
+        return amount;
+    }
+
     public static int Blocks(string name) => UnityEngine.Object.FindObjectsOfType<Square>().Count(s => s.name == name);
 
     /// <summary>What the game logs while the action runs.</summary>
