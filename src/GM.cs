@@ -1172,27 +1172,27 @@ public class GM : MonoBehaviour
         if (m < 1000000)
         {
             t_sb.Length = 0;
-            t_sb.Append(((int)(m * 0.01) * 0.1f).ToString("G7"));
+            t_sb.Append(((int)(m * 0.01) * 0.1f).ToString("0.#"));
             t_sb.Append('k');
             return t_sb.ToString();
         }
         if (m < 1000000000)
         {
             t_sb.Length = 0;
-            t_sb.Append(((int)(m * 0.00001) * 0.1f).ToString("G7"));
+            t_sb.Append(((int)(m * 0.00001) * 0.1f).ToString("0.#"));
             t_sb.Append('m');
             return t_sb.ToString();
         }
         if (m < 1000000000000)
         {
             t_sb.Length = 0;
-            t_sb.Append(((int)(m * 0.00000001) * 0.1f).ToString("G7"));
+            t_sb.Append(((int)(m * 0.00000001) * 0.1f).ToString("0.#"));
             t_sb.Append('b');
             return t_sb.ToString();
         }
 
         t_sb.Length = 0;
-        t_sb.Append(((int)(m * 0.00000000001) * 0.1f).ToString("G7"));
+        t_sb.Append(((int)(m * 0.00000000001) * 0.1f).ToString("0.#"));
         t_sb.Append('t');
         return t_sb.ToString();
     }

@@ -16,8 +16,8 @@ public class RuleTests
         Assert.Equal(new[] { "$ 999", "$ 1,000", "$ 123,456", "$ 1,234,567", "$ 12,345,678,901" },
             new ulong[] { 999, 1000, 123456, 1234567, 12345678901 }.Select(gm.GetMoneyString));
         MethodInfo shortForm = typeof(GM).GetMethod("GetMoneyStringShort", BindingFlags.Instance | BindingFlags.NonPublic);
-        Assert.Equal(new[] { "999", "1k", "12.3k", "1.2m", "1.5b", "2.5t" },
-            new ulong[] { 999, 1000, 12345, 1234567, 1500000000, 2500000000000 }.Select(m => (string)shortForm.Invoke(gm, new object[] { m })));
+        Assert.Equal(new[] { "999", "1k", "8.4k", "1.2m", "1.5b", "2.5t" },
+            new ulong[] { 999, 1000, 8484, 1234567, 1500000000, 2500000000000 }.Select(m => (string)shortForm.Invoke(gm, new object[] { m })));
     }
 
     [Fact]
