@@ -192,8 +192,7 @@ public class JobTests
         Click("SpeedUp");
         Wait(31);
         EnginePlayer.Unload();
-        gm = Scene.Build();
-        EnginePlayer.Frame();
+        gm = Start();
         Assert.Equal("12", Label("SpeedValue"));
         Assert.True(gm.CurrentMoney >= 900);
     }

@@ -34,7 +34,8 @@ public static class Play
         return Start();
     }
 
-    static GM Start()
+    /// <summary>The example's scene after its first frame, on whatever is saved.</summary>
+    public static GM Start()
     {
         GM gm = Scene.Build();
         EnginePlayer.Frame();
