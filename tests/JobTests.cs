@@ -298,7 +298,8 @@ public class JobTests
     [Fact]
     public void SdksStartAndClicksAreReported()
     {
-        string log = Log(() => { Fresh(); Assert.True(Until(() => GM.Instance.firebaseInitialized, 1)); });
+        // The Firebase answer comes on a later frame, and GM takes it on a worker thread.
+        string log = Log(() => { Fresh(); Wait(0.1f); Assert.True(System.Threading.SpinWait.SpinUntil(() => GM.Instance.firebaseInitialized, 5000)); });
         foreach (string line in new[] { "[FB] Init", "[FB] ActivateApp", "[Umeng] Start", "[Umeng] StartLevel Open_Game", "[Bugly] InitWithAppId", "[Firebase] LogEvent Open_Game" })
             Assert.Contains(line, log);
         log = Log(() => Click("Tap"));
