@@ -55,14 +55,15 @@ public class Tooth : MonoBehaviour
                 GM.Instance.sparkPool2.Allocate(transform.position, Quaternion.LookRotation(-t_forceDir, t_back));
 
             t_finalForce = t_forceDir.normalized * t_square.force * GM.Instance.forceMul;
-            // A split pushes the three new pieces from Square.t_square4. Otherwise the damaged
-            // square itself is pushed.
+            // A split pushes the three new pieces from Square.t_square4; a rare square bursts
+            // into none. Otherwise the damaged square itself is pushed.
             if (t_square.Crush(1))
             {
-                foreach (var item in Square.t_square4)
-                {
-                    item.m_rigidbody.AddForce(t_finalForce);
-                }
+                if (!t_square.isRare)
+                    foreach (var item in Square.t_square4)
+                    {
+                        item.m_rigidbody.AddForce(t_finalForce);
+                    }
             }
             else
             {

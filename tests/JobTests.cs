@@ -139,6 +139,15 @@ public class JobTests
     public void ARareBlockPaysWhenClickedAndBlowsUpWhenCrushed()
     {
         GM gm = Fresh();
+        // A rare block that a tooth bursts pushes none of the pieces of an earlier split.
+        Square block = gm.squarePool2.Allocate(new Vector3(20, 20), Quaternion.identity).GetComponent<Square>();
+        block.Crush(block.hp);
+        Square[] pieces = Square.t_square4.ToArray();
+        Square rare = gm.squareRarePool.Allocate(Object.FindObjectsOfType<Tooth>().OrderBy(t => t.transform.position.y).Last().transform.position, Quaternion.identity).GetComponent<Square>();
+        rare.hp = 1;
+        Wait(0.1f);
+        Assert.False(rare.gameObject.activeSelf);
+        Assert.All(pieces, piece => Assert.Equal(0, piece.m_rigidbody.velocity.x));
         Assert.True(Until(() => Blocks("RareSquare") == 1, 181));
         Assert.Contains("Click_Special", Log(() => Click("RareSquare")));
         Assert.Equal(0, Blocks("RareSquare"));
