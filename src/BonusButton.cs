@@ -10,11 +10,15 @@ public class BonusButton : MonoBehaviour
     private Vector3 baseScale;
     public Vector3 scaleRate;
     public float speed;
+    private void Awake()
+    {
+        baseScale = transform.localScale;
+    }
+
     private void OnEnable()
     {
-        // The countdown restarts and the base scale is re-read each time the button is shown.
+        // The countdown restarts each time the button is shown.
         this.m_timeCount = maxTime;
-        baseScale = transform.localScale;
     }
 
     private void Update()

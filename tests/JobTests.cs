@@ -124,13 +124,17 @@ public class JobTests
     public void TheBonusIsShownPaidAndHidesWhenItsTimeRunsOut()
     {
         GM gm = Fresh();
+        Vector3 size = Find("Bonus").transform.localScale;
         Assert.True(Until(() => Shown("Bonus"), 121));
+        Wait(0.3f); // hidden mid-swing, it comes back at its own size
         Click("Bonus");
         Assert.True(Shown("BonusPanel"));
         Assert.False(Shown("Bonus"));
         Collect(gm, "BonusMoney", "BonusCollect");
         Assert.False(Shown("BonusPanel"));
         Assert.True(Until(() => Shown("Bonus"), 121));
+        Wait(0.1f);
+        Assert.Equal(size.x + 0.05f * Mathf.Sin(Time.time * 5), Find("Bonus").transform.localScale.x, 5);
         Wait(10.1f);
         Assert.False(Shown("Bonus"));
     }
