@@ -39,8 +39,8 @@ public class SimpleLocalization : MonoBehaviour
         {
             if (m_instance == null)
             {
-                // m_textDict stays null until a load has read the folder, so callers should check
-                // IsLoad before GetText or GetFont.
+                // m_textDict stays null until a load has read the folder: GetText returns an empty
+                // string until then, and callers should check IsLoad before GetFont.
                 m_instance = Instantiate(Resources.Load<GameObject>("SimpleLocalization")).GetComponent<SimpleLocalization>();
                 m_instance.Load();
             }
@@ -93,8 +93,8 @@ public class SimpleLocalization : MonoBehaviour
     {
         Dictionary<string, string> t_dict = null;
         // An unloaded language falls back to the default. A missing key returns null from
-        // TryGetValue, while no usable dictionary at all returns an empty string.
-        if (m_textDict.TryGetValue(language, out t_dict) || m_textDict.TryGetValue(k_defaultLanguage, out t_dict))
+        // TryGetValue, while no usable dictionary at all, or none loaded yet, returns an empty string.
+        if (m_textDict != null && (m_textDict.TryGetValue(language, out t_dict) || m_textDict.TryGetValue(k_defaultLanguage, out t_dict)))
         {
             string t_value = string.Empty;
             t_dict.TryGetValue(key, out t_value);

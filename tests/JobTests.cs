@@ -295,6 +295,10 @@ public class JobTests
     {
         GM gm = Fresh();
         Object.FindObjectOfType<cn.sharesdk.unity3d.ShareSDK>().platform = cn.sharesdk.unity3d.PlatformType.Twitter;
+        // Shared at once, while the first start still copies the language files.
+        Click("Share");
+        Wait(0.1f);
+        Assert.Equal(gm.shareMoney, gm.CurrentMoney);
         Wait(20);
         foreach (string old in Directory.GetFiles("/sdcard/DCIM", "ScreenShot.jpg", SearchOption.AllDirectories)) File.Delete(old);
         ulong money = gm.CurrentMoney;
