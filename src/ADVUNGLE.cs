@@ -58,6 +58,8 @@ public class ADVUNGLE : MonoBehaviour
         };
         Vungle.adPlayableEvent += (placementID, adPlayable) => {
             DebugLog("Ad's playable state has been changed! placementID " + placementID + ". Now: " + adPlayable);
+            // The flag is stored before the events run, so a listener can play the ad at once.
+            FindPlacement(placementID).adPlayable = adPlayable;
             if (adPlayable)
             {
                 FindPlacement(placementID).playableTrueEvent.Invoke();
@@ -66,9 +68,6 @@ public class ADVUNGLE : MonoBehaviour
             {
                 FindPlacement(placementID).playableFalseEvent.Invoke();
             }
-            // The flag is stored after the events run, so listeners still see the previous value
-            // of adPlayable.
-            FindPlacement(placementID).adPlayable = adPlayable;
 
         };
 

@@ -104,6 +104,7 @@ public static class GameObjectPoolManagerHelper
 		if (obj == null)
 		{
 			Debug.LogError("获取池对象失败：" + poolName);
+			return null;
 		}
 		obj.transform.SetParent(parent, worldPositionStays);
 		return obj;

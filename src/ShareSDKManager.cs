@@ -106,7 +106,7 @@ public class ShareSDKManager : MonoBehaviour
     {
         string text = SimpleLocalization.Instance.GetText("share_skin_text");
 
-        if (text != string.Empty)
+        if (!string.IsNullOrEmpty(text))
         {
             ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/Wheel_"+GM.Instance.Currentlevel+".jpg", text), 100, 100);
         }
@@ -124,9 +124,9 @@ public class ShareSDKManager : MonoBehaviour
     {
         string text = SimpleLocalization.Instance.GetText("share_boost_text");
 
-        if (text != string.Empty)
+        if (!string.IsNullOrEmpty(text))
         {
-            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/wheel_" + GM.Instance.Currentlevel + ".jpg", text), 100, 100);
+            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/Wheel_" + GM.Instance.Currentlevel + ".jpg", text), 100, 100);
 
         }
 
@@ -136,9 +136,9 @@ public class ShareSDKManager : MonoBehaviour
     {
         string text = SimpleLocalization.Instance.GetText("share_tapping_the_wheels_text");
 
-        if (text != string.Empty)
+        if (!string.IsNullOrEmpty(text))
         {
-            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/wheel_" + GM.Instance.Currentlevel + ".jpg", text), 100, 100);
+            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/Wheel_" + GM.Instance.Currentlevel + ".jpg", text), 100, 100);
 
         }
     }
@@ -289,6 +289,7 @@ public class ShareSDKManager : MonoBehaviour
             }
 
             File.WriteAllBytes(destin + "/ScreenShot.jpg", EncodedImage);//二进制流写入内存卡
+            Destroy(screenShot);
 
 
             string text = SimpleLocalization.Instance.GetText("share_money_text");

@@ -125,7 +125,8 @@ public class SimpleLocalization : MonoBehaviour
                 if (t_files[i].Name.EndsWith(".meta")) continue;
 
                 // A file that fails to parse, has an unknown language name or repeats a key is
-                // dropped silently from that point on. Entries added before the failure are kept.
+                // dropped from that point on, with the error logged. Entries added before the
+                // failure are kept.
                 try
                 {
                     
@@ -159,9 +160,9 @@ public class SimpleLocalization : MonoBehaviour
                         t_root = t_root.NextSibling;
                     }
                 }
-                catch
+                catch (Exception e)
                 {
-                    
+                    Debug.LogError("[Localization] " + t_files[i].Name + ": " + e.Message);
                 }
             }
 
