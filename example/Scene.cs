@@ -159,9 +159,9 @@ public static class Scene
         chute.tag = AppConst.k_tagDownHelper;
         Trigger(chute, 0.5f, 2);
 
-        var skins = new GM.GearCongif[9];
+        var skins = new GM.GearConfig[9];
         for (int i = 0; i != skins.Length; i++)
-            skins[i] = new GM.GearCongif { sprite = new Sprite { name = "Gear" + (i + 1) }, toothColor = new Color(1 - i / 9f, 0.5f, i / 9f) };
+            skins[i] = new GM.GearConfig { sprite = new Sprite { name = "Gear" + (i + 1) }, toothColor = new Color(1 - i / 9f, 0.5f, i / 9f) };
         Fields(gm,
             "gearCongif", skins, "spawnTime", 2f, "interval", 10f, "squareMaxCount", 90,
             "lRange", Make("LeftRange", root.transform, -1.2f, 6).transform,

@@ -12,15 +12,15 @@ using Umeng;
 /// </summary>
 public class GM : MonoBehaviour
 {
-    #region CongifPar
+    #region ConfigParameters
 
     /// <summary>
     /// One array per ItemType, in enum order (0 Speed, 1 Power, 2 Marketing, 3 Size, 4 Tooths, 5
     /// Gravity). Row n holds the stat value and the price of the next step at level n.
     /// </summary>
-    public List<Congif[]> congif;
+    public List<Config[]> config;
 
-    public GearCongif[] gearCongif;
+    public GearConfig[] gearCongif;
 
     public float power;
 
@@ -276,7 +276,7 @@ public class GM : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Order matters here. Config must load before anything indexes congif, the pools must exist
+    /// Order matters here. Config must load before anything indexes config, the pools must exist
     /// before the first SpawnSquare2, and the levels must be restored before CheckUpButton reads
     /// prices.
     /// </summary>
@@ -284,7 +284,7 @@ public class GM : MonoBehaviour
     {
         count4Save = Time.time;
 
-        LoadCongif();
+        LoadConfig();
 
         m_earnedStartTime = Time.time;
         m_refGearImages = new Image[gearCongif.Length];
@@ -580,20 +580,20 @@ public class GM : MonoBehaviour
     /// <summary>
     /// 加载数据
     /// </summary>
-    public void LoadCongif()
+    public void LoadConfig()
     {
-        congif = new List<Congif[]>();
+        config = new List<Config[]>();
         Array array = Enum.GetValues(typeof(ItemType));
         for (int i = 0; i != array.Length; i++)
         {
             string[] lines =
-                Resources.Load<TextAsset>(string.Format("Congif/{0}", array.GetValue(i))).text.Split('\n');
-            congif.Add(new Congif[lines.Length]);
-            for (int j = 0; j != congif[i].Length; j++)
+                Resources.Load<TextAsset>(string.Format("Config/{0}", array.GetValue(i))).text.Split('\n');
+            config.Add(new Config[lines.Length]);
+            for (int j = 0; j != config[i].Length; j++)
             {
                 string[] v = lines[j].Split('\t');
-                congif[i][j].value = float.Parse(v[0]);
-                congif[i][j].money = ulong.Parse(v[1]);
+                config[i][j].value = float.Parse(v[0]);
+                config[i][j].money = ulong.Parse(v[1]);
             }
         }
         Debug.Log("载入配置文件完毕");
@@ -1016,7 +1016,7 @@ public class GM : MonoBehaviour
 
         // The force-curve position is the level divided by the Speed table length. For example,
         // level 5 of 20 rows gives 0.25.
-        m_curvePoint = (float)level / congif[0].Length;
+        m_curvePoint = (float)level / config[0].Length;
 
         m_currentForce = forceCurve4Square.Evaluate(m_curvePoint) * (maxForce - minForce);
 
@@ -1125,32 +1125,32 @@ public class GM : MonoBehaviour
 
     private float GetGravity(int level)
     {
-        return congif[5][level].value;
+        return config[5][level].value;
     }
 
     private int GetTooths(int level)
     {
-        return (int)congif[4][level].value;
+        return (int)config[4][level].value;
     }
 
     private int GetToothSize(int level)
     {
-        return (int)congif[3][level].value;
+        return (int)config[3][level].value;
     }
 
     private int GetSpeed(int level)
     {
-        return (int)congif[0][level].value;
+        return (int)config[0][level].value;
     }
 
     private float GetPower(int level)
     {
-        return congif[1][level].value;
+        return config[1][level].value;
     }
 
     public int GetMarketing(int level)
     {
-        return (int)congif[2][level].value;
+        return (int)config[2][level].value;
     }
 
     const string k_moneyStr = "$ ";
@@ -1199,29 +1199,29 @@ public class GM : MonoBehaviour
 
     private ulong GetGravityMoney(int level)
     {
-        return congif[5][level].money;
+        return config[5][level].money;
     }
 
     private ulong GetToothsMoney(int level)
     {
-        return congif[4][level].money;
+        return config[4][level].money;
     }
 
     private ulong GetSizeMoney(int level)
     {
-        return congif[3][level].money;
+        return config[3][level].money;
     }
 
     private ulong GetSpeedMoney(int level)
     {
-        return congif[0][level].money;
+        return config[0][level].money;
     }
 
     private ulong GetPowerMoney(int level)
     {
-        if (level < congif[1].Length)
+        if (level < config[1].Length)
         {
-            return congif[1][level].money;
+            return config[1][level].money;
         }
         // Past the end of the Power table, the price becomes level × 100. For example, level 25
         // costs 2500.
@@ -1230,9 +1230,9 @@ public class GM : MonoBehaviour
 
     public ulong GetMarketingMoney(int level)
     {
-        if (level < congif[2].Length)
+        if (level < config[2].Length)
         {
-            return congif[2][level].money;
+            return config[2][level].money;
         }
         // Past the end of the Marketing table, the price is 0, which the UI shows as "MAX".
         return 0;
@@ -1474,14 +1474,14 @@ public class GM : MonoBehaviour
     }
 
     [Serializable]
-    public struct Congif
+    public struct Config
     {
         public float value;
         public ulong money;
     }
 
     [Serializable]
-    public class GearCongif
+    public class GearConfig
     {
         public Sprite sprite;
         public Color toothColor;
