@@ -31,7 +31,7 @@ public class GM : MonoBehaviour
     public int marketing;
 
     public float interval;
-    private ulong m_earnedcount;
+    private ulong m_earnedCount;
     /// <summary>
     /// Ring of per-interval earnings, used to estimate the income rate for offline and bonus
     /// rewards. It is saved under "Earned0".."Earned2".
@@ -43,7 +43,7 @@ public class GM : MonoBehaviour
     private float m_boosterTimeCount;
 
     /// <summary>
-    /// SpawnSquare2 adds 9 to m_squareCount and each GetMoneny subtracts 1, so this cap is counted
+    /// SpawnSquare2 adds 9 to m_squareCount and each GetMoney subtracts 1, so this cap is counted
     /// in those units.
     /// </summary>
     public int squareMaxCount;
@@ -253,7 +253,7 @@ public class GM : MonoBehaviour
         get { return MonoSingletonProperty<GM>.Instance; }
     }
 
-    public int Currentlevel
+    public int CurrentLevel
     {
         get { return m_level; }
     }
@@ -282,7 +282,7 @@ public class GM : MonoBehaviour
     /// </summary>
     void Start()
     {
-        count4Save = Time.time;
+        m_saveStartTime = Time.time;
 
         LoadConfig();
 
@@ -321,7 +321,7 @@ public class GM : MonoBehaviour
             }
             toggle.onValueChanged.AddListener(b => { if (b) { SetGear(iCopy); FBLog_Click_Skin(iCopy); m_refGearSkinPlane.SetActive(false); }});
         }
-        m_levelText.GetComponent<LocalizationText>().func = str => str + " " + (Instance.Currentlevel + 1);
+        m_levelText.GetComponent<LocalizationText>().func = str => str + " " + (Instance.CurrentLevel + 1);
         // Progress is rebuilt by replaying LevelUp once per saved level, which re-enables the skin
         // toggles the same way live play does.
         int level = PlayerPrefs.GetInt("Level");
@@ -453,15 +453,15 @@ public class GM : MonoBehaviour
 
 
 
-    private float count4Save;
+    private float m_saveStartTime;
 
     void Update()
     {
-        UpdateBooter();
+        UpdateBooster();
         // Periodic save every 30 seconds. Unlike SaveData it leaves out the earned ring.
-        if (Time.time - count4Save > 30)
+        if (Time.time - m_saveStartTime > 30)
         {
-            count4Save = Time.time;
+            m_saveStartTime = Time.time;
             PlayerPrefs.SetInt("Level", m_level);
             PlayerPrefs.SetString("Money", m_money.ToString());
             PlayerPrefs.SetInt("GravityLevel", m_gravityLevel);
@@ -495,8 +495,8 @@ public class GM : MonoBehaviour
         {
             m_earnedStartTime = Time.time;
 
-            earned[m_earnedUpdateIndex] = m_earnedcount;
-            m_earnedcount = 0;
+            earned[m_earnedUpdateIndex] = m_earnedCount;
+            m_earnedCount = 0;
 
             m_earnedUpdateIndex++;
             if (m_earnedUpdateIndex == earned.Length) m_earnedUpdateIndex = 0;
@@ -567,7 +567,7 @@ public class GM : MonoBehaviour
 
                 // The estimate is divided by moneyRateOnAway, multiplied by level+1 and divided by
                 // booster. GetAwayMoney multiplies by booster again at collect time.
-                m_awayMoney = (ulong)(GetEarendWhileYouWereAway(pauseTime) / moneyRateOnAway) * (ulong)(m_level + 1) / (ulong)booster;
+                m_awayMoney = (ulong)(GetEarnedWhileYouWereAway(pauseTime) / moneyRateOnAway) * (ulong)(m_level + 1) / (ulong)booster;
 
                 m_refEarendText.text = k_moneyStr + GetMoneyStringShort(m_awayMoney);
 
@@ -619,13 +619,13 @@ public class GM : MonoBehaviour
     /// <summary>
     /// 获得钱数
     /// </summary>
-    public void GetMoneny(int value)
+    public void GetMoney(int value)
     {
         value *= marketing * booster;
         UpdateMoney(m_money + (ulong)value);
         m_squareCount -= 1;
 
-        m_earnedcount += (ulong)value;
+        m_earnedCount += (ulong)value;
 
         m_recycleForSpawnCount++;
         // On every 4th collected block, one spawn tops up the field if it is below half the cap.
@@ -743,7 +743,7 @@ public class GM : MonoBehaviour
     {
         // Reward equals (level+1) times the estimated earnings over levelUpBonusTime seconds,
         // times booster.
-        levelUpBonusMoney = (ulong)(m_level + 1) * GetEarendWhileYouWereAway(levelUpBonusTime) * (ulong)booster;
+        levelUpBonusMoney = (ulong)(m_level + 1) * GetEarnedWhileYouWereAway(levelUpBonusTime) * (ulong)booster;
         m_refLevelUpMoneyBonusText.text = k_moneyStr + GetMoneyStringShort(levelUpBonusMoney);
 
         m_reflevelUpPanel.SetActive(true);
@@ -752,7 +752,7 @@ public class GM : MonoBehaviour
     [ContextMenu("OpenBonusPanel")]
     public void OpenBonusPanel()
     {
-        bonusMoney = (ulong)(m_level + 1) * GetEarendWhileYouWereAway(bonusTime) * (ulong)booster;
+        bonusMoney = (ulong)(m_level + 1) * GetEarnedWhileYouWereAway(bonusTime) * (ulong)booster;
         m_refBonusMoneyText.text = k_moneyStr + GetMoneyStringShort(bonusMoney);
 
         m_refBonus.SetActive(false);
@@ -761,7 +761,7 @@ public class GM : MonoBehaviour
     [ContextMenu("OpenRarePanel")]
     public void OpenRarePanel()
     {
-        rareMoney = (ulong)(m_level + 1) * GetEarendWhileYouWereAway(rareTime) * (ulong)booster;
+        rareMoney = (ulong)(m_level + 1) * GetEarnedWhileYouWereAway(rareTime) * (ulong)booster;
         m_refRareMoneyText.text = k_moneyStr + GetMoneyStringShort(rareMoney);
 
         m_refRarePanel.SetActive(true);
@@ -769,17 +769,17 @@ public class GM : MonoBehaviour
 
     public void OpenShareSkinPanel()
     {
-        shareMoney = (ulong)(m_level + 1) * GetEarendWhileYouWereAway(shareBonusTime) * (ulong)booster;
+        shareMoney = (ulong)(m_level + 1) * GetEarnedWhileYouWereAway(shareBonusTime) * (ulong)booster;
         m_refShareSkinMoneyText.text = "$"+GetMoneyStringShort(shareMoney);
         // Indexes gearCongif by player level, so it relies on the caller (TryShareSkin) keeping
         // the level in range.
-        m_refShareWheelImage.sprite = gearCongif[Currentlevel].sprite;
+        m_refShareWheelImage.sprite = gearCongif[CurrentLevel].sprite;
         m_refShareSkinPanel.SetActive(true);
     }
 
     public void UpdateShareMoney()
     {
-        shareMoney = (ulong)(m_level + 1) * GetEarendWhileYouWereAway(shareBonusTime) * (ulong)booster;
+        shareMoney = (ulong)(m_level + 1) * GetEarnedWhileYouWereAway(shareBonusTime) * (ulong)booster;
     }
 
     public void GetRareMoney(int mul)
@@ -836,18 +836,18 @@ public class GM : MonoBehaviour
         }
     }
 
-    const float m_f60 = 60;
+    const float k_secondsPerMinute = 60;
 
     string GetTimeStr(int m, int s)
     {
         t_sb.Length = 0;
         t_sb.Append(m);
-        t_sb.Append(m_semicolon);
+        t_sb.Append(k_colon);
         t_sb.Append(s);
         return t_sb.ToString();
     }
 
-    private void UpdateBooter()
+    private void UpdateBooster()
     {
         if (booster == 1) return;
         m_boosterTimeCount -= Time.deltaTime;
@@ -862,8 +862,8 @@ public class GM : MonoBehaviour
             return;
         }
 
-        int min = (int)(m_boosterTimeCount / m_f60);
-        int sec = (int)(m_boosterTimeCount % m_f60);
+        int min = (int)(m_boosterTimeCount / k_secondsPerMinute);
+        int sec = (int)(m_boosterTimeCount % k_secondsPerMinute);
         // The text is rebuilt only when the displayed minute or second changes, to avoid
         // allocating a string every frame.
         if (min != preMinute || sec != preSecond)
@@ -1008,7 +1008,7 @@ public class GM : MonoBehaviour
         m_refGearSpeedText.text = gearSpeed.ToString();
         // The table value is treated as turns per minute and converted to degrees per second. For
         // example, 30 × 360 / 60 = 180.
-        gearSpeed = gearSpeed * 360 / m_f60;
+        gearSpeed = gearSpeed * 360 / k_secondsPerMinute;
         foreach (var g in m_refGears)
         {
             g.speed = gearSpeed;
@@ -1244,7 +1244,7 @@ public class GM : MonoBehaviour
     /// 100. For example, buckets {0, 600, 300} with interval 10 give 906 / 30 = 30.2 per second, so
     /// 100 seconds pays 3020.
     /// </summary>
-    public ulong GetEarendWhileYouWereAway(long time)
+    public ulong GetEarnedWhileYouWereAway(long time)
     {
         double v = 0;
 
@@ -1253,7 +1253,7 @@ public class GM : MonoBehaviour
             v += i > 6 ? i : 6;
         }
         v /= earned.Length * interval;
-        Debug.Log("GetEarendWhileYouWereAway"+earned);
+        Debug.Log("GetEarnedWhileYouWereAway"+earned);
         ulong m = (ulong)(v * time);
         return m > 100 ? m : 100;
     }
@@ -1298,7 +1298,7 @@ public class GM : MonoBehaviour
         return t_sb.ToString();
     }
 
-    private const string m_semicolon = " : ";
+    private const string k_colon = " : ";
 
     private void SaveData()
     {
@@ -1322,7 +1322,7 @@ public class GM : MonoBehaviour
     private const string k_strLevel = "Level";
     private const string k_strBoost2 = "Click_Boost_2";
     private const string k_strBoost3 = "Click_Boost_3";
-    private const string k_strSpped = "Click_Speed";
+    private const string k_strSpeed = "Click_Speed";
     private const string k_strClickPower = "Click_Power";
     private const string k_strClickTooths = "Click_Tooths";
     private const string k_strToothSize = "Click_ToothSize";
@@ -1361,9 +1361,9 @@ public class GM : MonoBehaviour
 
     public void FBLog_Click_Speed()
     {
-        Umeng.Analytics.Event(k_strSpped, m_gearSpeedLevel.ToString());
+        Umeng.Analytics.Event(k_strSpeed, m_gearSpeedLevel.ToString());
         if (firebaseInitialized)
-            Firebase.Analytics.FirebaseAnalytics.LogEvent(k_strSpped, k_strLevel, m_gearSpeedLevel);
+            Firebase.Analytics.FirebaseAnalytics.LogEvent(k_strSpeed, k_strLevel, m_gearSpeedLevel);
     }
 
     public void FBLog_Click_Power()
@@ -1450,7 +1450,7 @@ public class GM : MonoBehaviour
             Firebase.Analytics.FirebaseAnalytics.LogEvent(k_strClickCollect2, k_strType, type);
     }
 
-    #region custon
+    #region custom
 
     public void RemoveAds()
     {
@@ -1516,7 +1516,7 @@ public class GM : MonoBehaviour
     /// </summary>
     public void TryShareSkin()
     {
-        if (Currentlevel >= 9)
+        if (CurrentLevel >= 9)
             return;
         OpenShareSkinPanel();
 

@@ -11,7 +11,7 @@ public class RecycleSquare : MonoBehaviour
     {
         if (collision.CompareTag(k_tagSquare))
         {
-            GM.Instance.GetMoneny(money);
+            GM.Instance.GetMoney(money);
             GM.Instance.squarePool.Recycle(collision.gameObject);
         }
     }

@@ -108,7 +108,7 @@ public class ShareSDKManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(text))
         {
-            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/Wheel_"+GM.Instance.Currentlevel+".jpg", text), 100, 100);
+            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/Wheel_"+GM.Instance.CurrentLevel+".jpg", text), 100, 100);
         }
     }
 
@@ -126,7 +126,7 @@ public class ShareSDKManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(text))
         {
-            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/Wheel_" + GM.Instance.Currentlevel + ".jpg", text), 100, 100);
+            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/Wheel_" + GM.Instance.CurrentLevel + ".jpg", text), 100, 100);
 
         }
 
@@ -138,7 +138,7 @@ public class ShareSDKManager : MonoBehaviour
 
         if (!string.IsNullOrEmpty(text))
         {
-            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/Wheel_" + GM.Instance.Currentlevel + ".jpg", text), 100, 100);
+            ssdk.ShowPlatformList(null, GetContent("/sdcard/DCIM/SuperCrush/Share/Wheel_" + GM.Instance.CurrentLevel + ".jpg", text), 100, 100);
 
         }
     }

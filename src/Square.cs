@@ -34,7 +34,7 @@ public class Square : MonoBehaviour
     {
         // Reset each time the pool re-enables the square. Integer division applies, e.g. level 12
         // gives 3 + 2 = 5.
-        hp = 3 + GM.Instance.Currentlevel / 5;
+        hp = 3 + GM.Instance.CurrentLevel / 5;
     }
 
     public void OnClickRareSquare()

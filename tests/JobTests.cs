@@ -98,7 +98,7 @@ public class JobTests
         Assert.Equal("0 : 59", Label("Booster2Time"));
         Assert.False(Usable("Booster2"));
         ulong money = gm.CurrentMoney;
-        gm.GetMoneny(1);
+        gm.GetMoney(1);
         Assert.Equal(money + 2, gm.CurrentMoney);
         Wait(60);
         Assert.True(Usable("Booster2"));

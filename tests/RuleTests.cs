@@ -25,10 +25,10 @@ public class RuleTests
     {
         GM gm = Fresh();
         gm.earned = new ulong[] { 0, 600, 300 };
-        Assert.Equal(3020UL, gm.GetEarendWhileYouWereAway(100));
+        Assert.Equal(3020UL, gm.GetEarnedWhileYouWereAway(100));
         gm.earned = new ulong[] { 0, 0, 0 };
-        Assert.Equal(100UL, gm.GetEarendWhileYouWereAway(100));
-        Assert.Equal(600UL, gm.GetEarendWhileYouWereAway(1000));
+        Assert.Equal(100UL, gm.GetEarnedWhileYouWereAway(100));
+        Assert.Equal(600UL, gm.GetEarnedWhileYouWereAway(1000));
     }
 
     [Fact]
