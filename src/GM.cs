@@ -341,12 +341,12 @@ public class GM : MonoBehaviour
         m_beginTime = Time.deltaTime;
         squarePool = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>("Square0"), 30);
 
-        squarePool1 = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>("Square1"), 20);
-        squarePool2 = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>("Square2"), 20);
+        squarePool1 = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>(AppConst.k_pfbSquare1), 20);
+        squarePool2 = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>(AppConst.k_pfbSquare2), 20);
         squareRarePool = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>("RareSquare"), 5);
-        GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>("Tooth"), 20);
-        sparkPool2 = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>("Spark2"), 10);
-        sparkPool1 = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>("Spark1"), 10);
+        GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>(AppConst.k_pfbTooths), 20);
+        sparkPool2 = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>(AppConst.k_pfbSpark2), 10);
+        sparkPool1 = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>(AppConst.k_pfbSpark1), 10);
         sparkPoolRare = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>("RareSpark"), 5);
         boomPool = GameObjectPoolManagerHelper.CreatePool(Resources.Load<GameObject>("Boom"), 5);
 
@@ -650,7 +650,7 @@ public class GM : MonoBehaviour
     {
         // "MAX" in the price text marks the final level, so these checks rely on the Update*Level
         // methods writing exactly that string.
-        if (!m_refGearSpeedMoneyText.text.Equals("MAX") && GetSpeedMoney(m_gearSpeedLevel) <= m_money)
+        if (!m_refGearSpeedMoneyText.text.Equals(AppConst.k_strMAX) && GetSpeedMoney(m_gearSpeedLevel) <= m_money)
         {
             if (!m_refSpeedUpButton.interactable)
                 m_refSpeedUpButton.interactable = true;
@@ -664,7 +664,7 @@ public class GM : MonoBehaviour
 
     public void CheckGravityUp()
     {
-        if (!m_refGravityMoneyText.text.Equals("MAX") && GetGravityMoney(m_gravityLevel) <= m_money)
+        if (!m_refGravityMoneyText.text.Equals(AppConst.k_strMAX) && GetGravityMoney(m_gravityLevel) <= m_money)
         {
             if (!m_refGravityUpButton.interactable)
                 m_refGravityUpButton.interactable = true;
@@ -678,7 +678,7 @@ public class GM : MonoBehaviour
 
     public void CheckPowerUp()
     {
-        if (!m_refPowerMoneyText.text.Equals("MAX") && GetPowerMoney(m_powerLevel) <= m_money)
+        if (!m_refPowerMoneyText.text.Equals(AppConst.k_strMAX) && GetPowerMoney(m_powerLevel) <= m_money)
         {
             if (!m_refPowerUpButton.interactable)
                 m_refPowerUpButton.interactable = true;
@@ -694,7 +694,7 @@ public class GM : MonoBehaviour
     {
         // Teeth need player level at least toothLevel*5-1. This sets the price text, replacing the
         // "Lv" hint left by UpdateToothLevel.
-        if (!m_refToothMoneyText.text.Equals("MAX") && GetToothsMoney(m_toothLevel) <= m_money && m_level >= m_toothLevel * 5 - 1)
+        if (!m_refToothMoneyText.text.Equals(AppConst.k_strMAX) && GetToothsMoney(m_toothLevel) <= m_money && m_level >= m_toothLevel * 5 - 1)
         {
             if (!m_refToothUpButton.interactable)
             {
@@ -712,7 +712,7 @@ public class GM : MonoBehaviour
 
     public void CheckToothSizeUp()
     {
-        if (!m_refToothSizeMoneyText.text.Equals("MAX") && GetSizeMoney(m_toothSizeLevel) <= m_money)
+        if (!m_refToothSizeMoneyText.text.Equals(AppConst.k_strMAX) && GetSizeMoney(m_toothSizeLevel) <= m_money)
         {
             if (!m_refToothSizeUpButton.interactable)
                 m_refToothSizeUpButton.interactable = true;
@@ -726,7 +726,7 @@ public class GM : MonoBehaviour
 
     public void CheckMarketingUp()
     {
-        if (!m_refMarketingMoneyText.text.Equals("MAX") && GetMarketingMoney(m_marketingLevel) <= m_money)
+        if (!m_refMarketingMoneyText.text.Equals(AppConst.k_strMAX) && GetMarketingMoney(m_marketingLevel) <= m_money)
         {
             if (!m_refMarketingUpButton.interactable)
                 m_refMarketingUpButton.interactable = true;
@@ -1021,7 +1021,7 @@ public class GM : MonoBehaviour
         m_currentForce = forceCurve4Square.Evaluate(m_curvePoint) * (maxForce - minForce);
 
         ulong m = GetSpeedMoney(level);
-        m_refGearSpeedMoneyText.text = m != 0? GetMoneyStringShort(GetSpeedMoney(m_gearSpeedLevel)):"MAX";
+        m_refGearSpeedMoneyText.text = m != 0? GetMoneyStringShort(GetSpeedMoney(m_gearSpeedLevel)):AppConst.k_strMAX;
     }
 
     private void UpdatePowerLevel(int level)
@@ -1031,7 +1031,7 @@ public class GM : MonoBehaviour
         m_refPowerText.text = power.ToString();
 
         ulong m = GetPowerMoney(level);
-        m_refPowerMoneyText.text = m != 0? GetMoneyStringShort(GetPowerMoney(m_powerLevel)):"MAX";
+        m_refPowerMoneyText.text = m != 0? GetMoneyStringShort(GetPowerMoney(m_powerLevel)):AppConst.k_strMAX;
     }
 
     private void UpdateGravityLevel(int level)
@@ -1043,7 +1043,7 @@ public class GM : MonoBehaviour
         m_refGravityText.text = m_gravity.ToString();
 
         ulong m = GetGravityMoney(level);
-        m_refGravityMoneyText.text = m!= 0 ? GetMoneyStringShort(m):"MAX";
+        m_refGravityMoneyText.text = m!= 0 ? GetMoneyStringShort(m):AppConst.k_strMAX;
     }
 
     private void UpdateToothLevel(int level)
@@ -1061,7 +1061,7 @@ public class GM : MonoBehaviour
         // A price of 0 in the table means the upgrade is maxed. Otherwise the price is hidden
         // behind a "Lv" hint until player level reaches level*5.
         if (m == 0)
-            m_refToothMoneyText.text = "MAX";
+            m_refToothMoneyText.text = AppConst.k_strMAX;
         else if (m_level < level * 5)
         {
             m_refToothMoneyText.text = "Lv" + (level * 5);
@@ -1082,7 +1082,7 @@ public class GM : MonoBehaviour
         }
         ulong m = GetSizeMoney(m_toothSizeLevel);
         m_refToothSizeText.text = GetToothSize(m_toothSizeLevel).ToString();
-        m_refToothSizeMoneyText.text = m != 0? GetMoneyStringShort(m):"MAX";
+        m_refToothSizeMoneyText.text = m != 0? GetMoneyStringShort(m):AppConst.k_strMAX;
     }
 
     private void UpdateMarketingLevel(int level)
@@ -1090,7 +1090,7 @@ public class GM : MonoBehaviour
         m_marketingLevel = level;
         marketing = GetMarketing(level);
         ulong money = GetMarketingMoney(m_marketingLevel);
-        m_refMarketingMoneyText.text = money != 0 ? GetMoneyStringShort(money) : "MAX";
+        m_refMarketingMoneyText.text = money != 0 ? GetMoneyStringShort(money) : AppConst.k_strMAX;
         m_refMarketingText.text = GetMarketing(m_marketingLevel).ToString();
     }
 
@@ -1173,27 +1173,27 @@ public class GM : MonoBehaviour
         {
             t_sb.Length = 0;
             t_sb.Append(((int)(m * 0.01) * 0.1f).ToString("0.#"));
-            t_sb.Append('k');
+            t_sb.Append(k_strK);
             return t_sb.ToString();
         }
         if (m < 1000000000)
         {
             t_sb.Length = 0;
             t_sb.Append(((int)(m * 0.00001) * 0.1f).ToString("0.#"));
-            t_sb.Append('m');
+            t_sb.Append(k_strM);
             return t_sb.ToString();
         }
         if (m < 1000000000000)
         {
             t_sb.Length = 0;
             t_sb.Append(((int)(m * 0.00000001) * 0.1f).ToString("0.#"));
-            t_sb.Append('b');
+            t_sb.Append(k_strB);
             return t_sb.ToString();
         }
 
         t_sb.Length = 0;
         t_sb.Append(((int)(m * 0.00000000001) * 0.1f).ToString("0.#"));
-        t_sb.Append('t');
+        t_sb.Append(k_strT);
         return t_sb.ToString();
     }
 

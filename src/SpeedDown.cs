@@ -82,7 +82,7 @@ public class SpeedDown : MonoBehaviour {
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if (collision.CompareTag("Tooths"))
+        if (collision.CompareTag(AppConst.k_tagTooths))
             tooth += 1;
         else
             squareList.Add(collision);
@@ -90,7 +90,7 @@ public class SpeedDown : MonoBehaviour {
 
     private void OnTriggerExit2D(Collider2D collision)
     {
-        if (collision.CompareTag("Tooths"))
+        if (collision.CompareTag(AppConst.k_tagTooths))
         {
             tooth -= 1;
             if (tooth < 0) tooth = 0;
