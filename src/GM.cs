@@ -311,8 +311,7 @@ public class GM : MonoBehaviour
                 toggle.interactable = false;
                 LocalizationText  t = toggle.GetComponentInChildren<Text>().gameObject.AddComponent<LocalizationText>();
                 t.key = "reach_level";
-                int levelCopy = i;
-                t.func = str => str + " " + (levelCopy + 1).ToString() + "!";
+                t.func = str => str + " " + (iCopy + 1).ToString() + "!";
             }
             else
             {
@@ -378,8 +377,7 @@ public class GM : MonoBehaviour
         try
         {
             // A missing or unparsable value leaves the player with 0 money.
-            string str = PlayerPrefs.GetString("Money");
-            m_money = ulong.Parse(str);
+            m_money = ulong.Parse(PlayerPrefs.GetString("Money"));
         }
         catch (Exception)
         {
@@ -1021,7 +1019,7 @@ public class GM : MonoBehaviour
         m_currentForce = forceCurve4Square.Evaluate(m_curvePoint) * (maxForce - minForce);
 
         ulong m = GetSpeedMoney(level);
-        m_refGearSpeedMoneyText.text = m != 0? GetMoneyStringShort(GetSpeedMoney(m_gearSpeedLevel)):AppConst.k_strMAX;
+        m_refGearSpeedMoneyText.text = m != 0? GetMoneyStringShort(m):AppConst.k_strMAX;
     }
 
     private void UpdatePowerLevel(int level)
@@ -1031,7 +1029,7 @@ public class GM : MonoBehaviour
         m_refPowerText.text = power.ToString();
 
         ulong m = GetPowerMoney(level);
-        m_refPowerMoneyText.text = m != 0? GetMoneyStringShort(GetPowerMoney(m_powerLevel)):AppConst.k_strMAX;
+        m_refPowerMoneyText.text = m != 0? GetMoneyStringShort(m):AppConst.k_strMAX;
     }
 
     private void UpdateGravityLevel(int level)
@@ -1494,8 +1492,7 @@ public class GM : MonoBehaviour
     /// </summary>
     private IEnumerator BonusCoroutine(float time)
     {
-        WaitForSeconds wait = new WaitForSeconds(time);
-        yield return wait;
+        yield return new WaitForSeconds(time);
         m_refBonus.SetActive(true);
         StartCoroutine(BonusCoroutine(UnityEngine.Random.Range(bonusMinTime, bonusMaxTime)));
     }
@@ -1505,8 +1502,7 @@ public class GM : MonoBehaviour
     /// </summary>
     private IEnumerator RareCoroutine(float time)
     {
-        WaitForSeconds wait = new WaitForSeconds(time);
-        yield return wait;
+        yield return new WaitForSeconds(time);
         SpawnRareSquare();
         StartCoroutine(RareCoroutine(UnityEngine.Random.Range(rareMinTime, rareMaxTime)));
     }

@@ -95,8 +95,7 @@ public static class GameObjectPoolManagerHelper
 	}
 	public static GameObject Allocate(string poolName)
 	{
-		GameObject go = MonoSingletonProperty<GameObjectPoolManager>.Instance.Allocate(poolName);
-		return go;
+		return MonoSingletonProperty<GameObjectPoolManager>.Instance.Allocate(poolName);
 	}
 	public static GameObject Allocate(string poolName, Transform parent, bool worldPositionStays = true)
 	{

@@ -34,8 +34,7 @@ public class CustomObjectFactory<T> : IObjectFactory<T>
 	}
 	public T Create()
 	{
-		T t = factoryMethod();
-		return t;
+		return factoryMethod();
 	}
 }
 

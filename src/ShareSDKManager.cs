@@ -271,14 +271,12 @@ public class ShareSDKManager : MonoBehaviour
             //将图片信息读出
             tex.ReadPixels(new Rect(0, 0, width, height), 0, 0, true);
 
-            var EncodedImage = tex.EncodeToJPG(); //将图片转化为流
+            var encodedImage = tex.EncodeToJPG(); //将图片转化为流
 
             tex.Compress(false);
 
             //保存图片信息
             tex.Apply();
-
-            Texture2D screenShot = tex;
 
             //创建文件  
             var destin = "/sdcard/DCIM/SuperCrush/Screenshots";
@@ -288,8 +286,8 @@ public class ShareSDKManager : MonoBehaviour
 
             }
 
-            File.WriteAllBytes(destin + "/ScreenShot.jpg", EncodedImage);//二进制流写入内存卡
-            Destroy(screenShot);
+            File.WriteAllBytes(destin + "/ScreenShot.jpg", encodedImage);//二进制流写入内存卡
+            Destroy(tex);
 
 
             string text = SimpleLocalization.Instance.GetText("share_money_text");
