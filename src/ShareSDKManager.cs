@@ -156,67 +156,67 @@ public class ShareSDKManager : MonoBehaviour
         var allPlatformShareContent= new ShareContent();
 
         ///Mail分享
-        var fWebContent = new ShareContent();
-        fWebContent.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
-        fWebContent.SetText(shareText);
-        fWebContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-        fWebContent.SetImagePath(imagePath);
-        allPlatformShareContent.SetShareContentCustomize(PlatformType.Mail, fWebContent);
+        var mailContent = new ShareContent();
+        mailContent.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
+        mailContent.SetText(shareText);
+        mailContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+        mailContent.SetImagePath(imagePath);
+        allPlatformShareContent.SetShareContentCustomize(PlatformType.Mail, mailContent);
 
 
         ///SMS短信分享
-        var fMContent = new ShareContent();
-        fMContent.SetTitle(shareText);
-        fMContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-        fMContent.SetImagePath(imagePath);
-        allPlatformShareContent.SetShareContentCustomize(PlatformType.SMS, fMContent);
+        var smsContent = new ShareContent();
+        smsContent.SetTitle(shareText);
+        smsContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+        smsContent.SetImagePath(imagePath);
+        allPlatformShareContent.SetShareContentCustomize(PlatformType.SMS, smsContent);
 
 
         ///Tumblr分享
-        var tContent = new ShareContent();
-        tContent.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
-        tContent.SetText(shareText);
-        tContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-        tContent.SetImagePath(imagePath);
-        allPlatformShareContent.SetShareContentCustomize(PlatformType.Tumblr, tContent);
+        var tumblrContent = new ShareContent();
+        tumblrContent.SetTitle("Super Crushhhhhhhhh!!!!!!!!!");
+        tumblrContent.SetText(shareText);
+        tumblrContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+        tumblrContent.SetImagePath(imagePath);
+        allPlatformShareContent.SetShareContentCustomize(PlatformType.Tumblr, tumblrContent);
 
         ///Facebook分享
-        var igContent = new ShareContent();
-        igContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-        igContent.SetShareType((int)ContentType.Webpage);
-        allPlatformShareContent.SetShareContentCustomize(PlatformType.Facebook, igContent);
+        var facebookContent = new ShareContent();
+        facebookContent.SetUrl("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+        facebookContent.SetShareType((int)ContentType.Webpage);
+        allPlatformShareContent.SetShareContentCustomize(PlatformType.Facebook, facebookContent);
 
         ///Twitter分享
-        var waContent = new ShareContent();
-        waContent.SetText(shareText + "\nhttps://play.google.com/store/apps/details?id=super.crush.deluxe");
-        waContent.SetImagePath(imagePath);
-        allPlatformShareContent.SetShareContentCustomize(PlatformType.Twitter, waContent);
+        var twitterContent = new ShareContent();
+        twitterContent.SetText(shareText + "\nhttps://play.google.com/store/apps/details?id=super.crush.deluxe");
+        twitterContent.SetImagePath(imagePath);
+        allPlatformShareContent.SetShareContentCustomize(PlatformType.Twitter, twitterContent);
 
         ///Instagram分享
-        var lContent = new ShareContent();
-        lContent.SetText(shareText + "\nhttps://play.google.com/store/apps/details?id=super.crush.deluxe");
-        lContent.SetImagePath(imagePath);
-        allPlatformShareContent.SetShareContentCustomize(PlatformType.Instagram, lContent);
+        var instagramContent = new ShareContent();
+        instagramContent.SetText(shareText + "\nhttps://play.google.com/store/apps/details?id=super.crush.deluxe");
+        instagramContent.SetImagePath(imagePath);
+        allPlatformShareContent.SetShareContentCustomize(PlatformType.Instagram, instagramContent);
 
         ///Line分享
-        var kstoryContent = new ShareContent();
-        kstoryContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-        allPlatformShareContent.SetShareContentCustomize(PlatformType.Line, kstoryContent);
+        var lineContent = new ShareContent();
+        lineContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+        allPlatformShareContent.SetShareContentCustomize(PlatformType.Line, lineContent);
 
         ///KakaoStory分享
-        var kTalkContent = new ShareContent();
-        kTalkContent.SetImagePath(imagePath);
-        kTalkContent.SetTitle(shareText);
-        kTalkContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-        allPlatformShareContent.SetShareContentCustomize(PlatformType.KakaoStory, kTalkContent);
+        var kakaoStoryContent = new ShareContent();
+        kakaoStoryContent.SetImagePath(imagePath);
+        kakaoStoryContent.SetTitle(shareText);
+        kakaoStoryContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+        allPlatformShareContent.SetShareContentCustomize(PlatformType.KakaoStory, kakaoStoryContent);
 
         allPlatformShareContent.SetHidePlatforms(new string[] { ((int)PlatformType.KakaoTalk).ToString() });
 
         ///WhatsApp分享
-        var smsContent = new ShareContent();
-        smsContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
-        smsContent.SetImagePath(imagePath);
-        allPlatformShareContent.SetShareContentCustomize(PlatformType.WhatsApp, smsContent);
+        var whatsAppContent = new ShareContent();
+        whatsAppContent.SetText("https://play.google.com/store/apps/details?id=super.crush.deluxe");
+        whatsAppContent.SetImagePath(imagePath);
+        allPlatformShareContent.SetShareContentCustomize(PlatformType.WhatsApp, whatsAppContent);
 
         Debug.Log("[ShareSDK]Set Content End");
         return allPlatformShareContent;

@@ -115,8 +115,8 @@ public class SimpleLocalization : MonoBehaviour
         {
             m_textDict = new Dictionary<SystemLanguage, Dictionary<string, string>>();
 
-            DirectoryInfo t_direction = new DirectoryInfo(t_path);
-            FileInfo[] t_files = t_direction.GetFiles("*", SearchOption.AllDirectories);
+            DirectoryInfo t_directory = new DirectoryInfo(t_path);
+            FileInfo[] t_files = t_directory.GetFiles("*", SearchOption.AllDirectories);
 
             Debug.Log(t_files.Length);
 
@@ -151,13 +151,13 @@ public class SimpleLocalization : MonoBehaviour
                     // The document's first node must be the root element. Each child element is
                     // one entry, keyed by its name attribute. A non-element child ends the file
                     // through the catch.
-                    XmlNode t_root = t_xml.FirstChild.FirstChild;
+                    XmlNode t_node = t_xml.FirstChild.FirstChild;
 
-                    while (t_root!=null)
+                    while (t_node!=null)
                     {
-                        Debug.Log(t_root.InnerText);
-                        t_dict.Add((t_root as XmlElement).GetAttribute("name"), t_root.InnerText);
-                        t_root = t_root.NextSibling;
+                        Debug.Log(t_node.InnerText);
+                        t_dict.Add((t_node as XmlElement).GetAttribute("name"), t_node.InnerText);
+                        t_node = t_node.NextSibling;
                     }
                 }
                 catch (Exception e)
@@ -193,12 +193,12 @@ public class SimpleLocalization : MonoBehaviour
             t_xml.XmlResolver = null;
             t_xml.LoadXml(www.text);
 
-            XmlNode t_root = t_xml.FirstChild.FirstChild;
+            XmlNode t_node = t_xml.FirstChild.FirstChild;
 
-            while (t_root != null)
+            while (t_node != null)
             {
-                m_languageList.Add(t_root.InnerText);
-                t_root = t_root.NextSibling;
+                m_languageList.Add(t_node.InnerText);
+                t_node = t_node.NextSibling;
             }
 
                 //%LOCALAPPDATA%\..\LocalLow\<company name>\<product name>
