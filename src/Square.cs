@@ -15,7 +15,7 @@ public class Square : MonoBehaviour
     /// Shared buffer holding the three pieces of the latest split. Tooth reads it right after Crush
     /// returns true, and the next split overwrites it.
     /// </summary>
-    public static Square[] t_square4 = new Square[3];
+    public static Square[] t_pieces = new Square[3];
 
     private float m_startTime;
     public Rigidbody2D m_rigidbody;
@@ -72,13 +72,13 @@ public class Square : MonoBehaviour
                 Vector3 t_pos = transform.rotation * new Vector3(-hspace, -vspace, 0) + transform.position;
                 // Level 2 splits into squarePool1 pieces. Every other level uses squarePool.
                 GameObjectPool t_squarePool = level == 2 ? GM.Instance.squarePool1 : GM.Instance.squarePool;
-                t_square4[0] = t_squarePool.Allocate(t_pos, transform.rotation).GetComponent<Square>();
+                t_pieces[0] = t_squarePool.Allocate(t_pos, transform.rotation).GetComponent<Square>();
                 t_pos = transform.rotation * new Vector3(hspace, -vspace, 0) + transform.position;
 
-                t_square4[1] = t_squarePool.Allocate(t_pos, transform.rotation).GetComponent<Square>();
+                t_pieces[1] = t_squarePool.Allocate(t_pos, transform.rotation).GetComponent<Square>();
                 t_pos = transform.rotation * new Vector3(-hspace, vspace, 0) + transform.position;
 
-                t_square4[2] = t_squarePool.Allocate(t_pos, transform.rotation).GetComponent<Square>();
+                t_pieces[2] = t_squarePool.Allocate(t_pos, transform.rotation).GetComponent<Square>();
 
             }
 

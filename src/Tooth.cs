@@ -31,7 +31,7 @@ public class Tooth : MonoBehaviour
         baseSize = transform.localScale;
     }
 
-    static Vector3 t_form;
+    static Vector3 t_turnedUp;
     static Vector3 t_toothUp;
     static Vector3 t_forceDir;
     static Vector3 t_finalForce;
@@ -44,10 +44,10 @@ public class Tooth : MonoBehaviour
         if (squareDict.TryGetValue(collision.gameObject, out t_square) && !t_square.m_boxCollider.isTrigger)
         {
             t_toothUp = transform.parent.up;
-            t_form = gear.turn * transform.parent.up;
+            t_turnedUp = gear.turn * transform.parent.up;
             // The tooth's up vector rotated by gear.turn, minus its current up, gives the tooth's
             // direction of motion. The spark faces the opposite way.
-            t_forceDir = t_form.normalized - t_toothUp;
+            t_forceDir = t_turnedUp.normalized - t_toothUp;
 
             if (t_square.level==1)
                 GM.Instance.sparkPool1.Allocate(transform.position, Quaternion.LookRotation(-t_forceDir, t_back));
@@ -55,12 +55,12 @@ public class Tooth : MonoBehaviour
                 GM.Instance.sparkPool2.Allocate(transform.position, Quaternion.LookRotation(-t_forceDir, t_back));
 
             t_finalForce = t_forceDir.normalized * t_square.force * GM.Instance.forceMul;
-            // A split pushes the three new pieces from Square.t_square4; a rare square bursts
+            // A split pushes the three new pieces from Square.t_pieces; a rare square bursts
             // into none. Otherwise the damaged square itself is pushed.
             if (t_square.Crush(1))
             {
                 if (!t_square.isRare)
-                    foreach (var item in Square.t_square4)
+                    foreach (var item in Square.t_pieces)
                     {
                         item.m_rigidbody.AddForce(t_finalForce);
                     }

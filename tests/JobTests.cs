@@ -146,7 +146,7 @@ public class JobTests
         // A rare block that a tooth bursts pushes none of the pieces of an earlier split.
         Square block = gm.squarePool2.Allocate(new Vector3(20, 20), Quaternion.identity).GetComponent<Square>();
         block.Crush(block.hp);
-        Square[] pieces = Square.t_square4.ToArray();
+        Square[] pieces = Square.t_pieces.ToArray();
         Square rare = gm.squareRarePool.Allocate(Object.FindObjectsOfType<Tooth>().OrderBy(t => t.transform.position.y).Last().transform.position, Quaternion.identity).GetComponent<Square>();
         rare.hp = 1;
         Wait(0.1f);

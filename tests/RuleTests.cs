@@ -151,8 +151,8 @@ public class RuleTests
         Assert.False(square.Crush(3));
         Assert.True(square.Crush(1));
         Assert.False(square.gameObject.activeSelf);
-        Assert.All(Square.t_square4, piece => Assert.Equal("Square1", piece.name));
-        Vector3 first = Square.t_square4[0].transform.position;
+        Assert.All(Square.t_pieces, piece => Assert.Equal("Square1", piece.name));
+        Vector3 first = Square.t_pieces[0].transform.position;
         Assert.Equal((0.25f, 5.75f), ((float)System.Math.Round(first.x, 3), (float)System.Math.Round(first.y, 3)));
         Square piece0 = gm.squarePool.Allocate().GetComponent<Square>();
         Assert.False(piece0.Crush(10));
