@@ -29,7 +29,7 @@ public class ADVUNGLE : MonoBehaviour
     public string vungleAppID = "YOUR_VUNGLE_APP_ID";
 
     /// <summary>
-    /// Handlers are attached after Vungle.init in SetupButtonsAndText, so any callback raised
+    /// Handlers are attached after Vungle.init in InitializeVungle, so any callback raised
     /// before this point has no listener here.
     /// </summary>
     void initializeEventHandlers()
@@ -99,9 +99,9 @@ public class ADVUNGLE : MonoBehaviour
     /// Builds the id array in list order and starts the ad SDK with it before the event handlers
     /// are attached.
     /// </summary>
-    void SetupButtonsAndText()
+    void InitializeVungle()
     {
-        Debug.Log("VungleUnitySample SetupButtonAndText");
+        Debug.Log("VungleUnitySample InitializeVungle");
         string[] allIDs = new string[m_placementList.Count];
         for(int i = 0; i != allIDs.Length; i++)
         {
@@ -144,7 +144,7 @@ public class ADVUNGLE : MonoBehaviour
     /// </summary>
     void Start ()
     {
-        SetupButtonsAndText();
+        InitializeVungle();
         if (!FB.IsInitialized)
         {
             FB.Init(this.InitCallback, this.OnHideUnity);
