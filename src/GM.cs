@@ -565,7 +565,7 @@ public class GM : MonoBehaviour
 
                 // The estimate is divided by moneyRateOnAway, multiplied by level+1 and divided by
                 // booster. GetAwayMoney multiplies by booster again at collect time.
-                m_awayMoney = (ulong)(GetEarnedWhileYouWereAway(pauseTime) / moneyRateOnAway) * (ulong)(m_level + 1) / (ulong)booster;
+                m_awayMoney = GetEarnedWhileYouWereAway(pauseTime) / moneyRateOnAway * (ulong)(m_level + 1) / (ulong)booster;
 
                 m_refEarendText.text = k_moneyStr + GetMoneyStringShort(m_awayMoney);
 
@@ -1104,7 +1104,7 @@ public class GM : MonoBehaviour
         m_gearIndex = index;
     }
 
-    #region FormularMethod
+    #region FormulaMethods
 
     /// <summary>
     /// Starts at 30 seconds and grows by 50% per level: 30, 45, 67.5 and so on.

@@ -297,7 +297,7 @@ public class ShareSDKManager : MonoBehaviour
         }
         catch (System.Exception e)
         {
-            Debug.Log("ScreenCaptrueError:" + e);
+            Debug.Log("ScreenCaptureError:" + e);
         }
         
     }
